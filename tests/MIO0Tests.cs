@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.Text;
 using Xunit;
 
@@ -15,21 +16,13 @@ namespace Body_Harvest_Model_Viewer
             int literalsOffset = lengthsOffset + lengths.Length;
             byte[] file = new byte[offset + literalsOffset + literals.Length + 3];
             Array.Fill(file, (byte)0xEE);
-            byte[] header = new byte[20];
-            WriteBigEndian(header, 8, size);
-            WriteBigEndian(header, 12, (uint)lengthsOffset);
-            WriteBigEndian(header, 16, (uint)literalsOffset);
-            header.CopyTo(file, offset);
+            BinaryPrimitives.WriteUInt32BigEndian(file.AsSpan(offset + 8), size);
+            BinaryPrimitives.WriteUInt32BigEndian(file.AsSpan(offset + 12), (uint)lengthsOffset);
+            BinaryPrimitives.WriteUInt32BigEndian(file.AsSpan(offset + 16), (uint)literalsOffset);
             control.CopyTo(file, offset + 20);
             lengths.CopyTo(file, offset + lengthsOffset);
             Encoding.ASCII.GetBytes(literals).CopyTo(file, offset + literalsOffset);
             return file;
-        }
-
-        static void WriteBigEndian(byte[] buffer, int index, uint value)
-        {
-            for (int i = 0; i < 4; i++)
-                buffer[index + i] = (byte)(value >> (24 - 8 * i));
         }
 
         static string Decode(byte[] file, int offset)
