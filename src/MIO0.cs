@@ -12,7 +12,7 @@ namespace Body_Harvest_Model_Viewer
                 (uint)(sourceFile[offset + 8] << 24);
 
             // Control bytes begin right after the 20-byte header.
-            uint compressedDataOffset = (uint)(offset + 20);
+            uint controlBytesOffset = (uint)(offset + 20);
 
             uint compressedLengthsOffset = sourceFile[offset + 15] +
                 ((uint)sourceFile[offset + 14] << 8) +
@@ -28,7 +28,7 @@ namespace Body_Harvest_Model_Viewer
             uint decompressedSize_tmp = 0;
             uint uncompressedData_Pointer = uncompressedDataOffset;
             uint compressedLengths_Pointer = compressedLengthsOffset;
-            uint decompressedData_Pointer = compressedDataOffset;
+            uint controlBytes_Pointer = controlBytesOffset;
 
             while (decompressedSize_tmp < decompressedSize)
             {
@@ -36,7 +36,7 @@ namespace Body_Harvest_Model_Viewer
                 // literal byte and a clear bit copies one back-reference.
                 for (byte mask = 0x80; mask > 0; mask >>= 1)
                 {
-                    if ((mask & sourceFile[decompressedData_Pointer]) > 0)
+                    if ((mask & sourceFile[controlBytes_Pointer]) > 0)
                     {
                         decompressedFile[decompressedSize_tmp] = sourceFile[uncompressedData_Pointer];
                         decompressedSize_tmp++;
@@ -93,7 +93,7 @@ namespace Body_Harvest_Model_Viewer
                         }
                     }
                 }
-                decompressedData_Pointer++;
+                controlBytes_Pointer++;
             }
 
             return decompressedFile;
